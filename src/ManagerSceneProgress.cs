@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class ManagerSceneProgress : MonoBehaviour
+{
+	void Start()
+	{
+		SceneManager.LoadScene("ScenePlay");
+	}
+}
