@@ -702,6 +702,12 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 			_Score -= 1000;
 			_TxtTime.text = string.Format("{0:#,###}", _Score);
 
+			// Hard mode ends the round at zero; easy keeps counting.
+			if (_Score <= 0 && _PlayMode != 1)
+			{
+				GameOver();
+			}
+
 			yield return new WaitForSeconds(delayTime);
 
 		}

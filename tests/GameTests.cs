@@ -258,6 +258,26 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
+	public void HardRoundEndsAtZeroWhileEasyCountsOn()
+	{
+		StartRound("Hard", 1);
+		Run("wait 700");
+		Assert.Equal("", Text("TxtTime"));
+		Run("wait 5");
+		Assert.Equal("", Text("TxtTime"));
+		var piece = Tray()[0];
+		Vector3 start = piece.Piece.position;
+		Place(piece);
+		Assert.Equal(start, piece.Piece.position);
+		Assert.Equal("Clear 0/43", Text("TxtClear"));
+
+		Run("press Play OnBtnHome");
+		StartRound("Easy", 1);
+		Run("wait 301");
+		Assert.Equal("-1,000", Text("TxtTime"));
+	}
+
+	[Fact]
 	public void TrayPagesTenPiecesInHardModeAndThreeInEasy()
 	{
 		StartRound("Hard", 1);
