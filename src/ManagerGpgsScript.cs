@@ -63,16 +63,16 @@ public class ManagerGpgsScript : MonoBehaviour
 
 		Social.localUser.Authenticate((bool success) => {
 			if (success) {
+				// Success here also refreshes the cached login flag used by UpdateGPGsScore.
+				ManagerGame.instance._IsGPGsLoginSuccess = true;
 				string leaderboardId = ManagerGame.instance.GetLeaderboardId(missionNumber);
-				// A pending upload is sent before showing the leaderboard, though it goes to the
-				// current mission's board.
+				// A pending upload is sent before showing the leaderboard, to this mission's board.
 				if(ManagerGame.instance.GetIsGPGsScoreUpload(missionNumber) == 0) {
 					// 점수가 구글플레이에 등록되어 있지 않다면 등록
+					ManagerGame.instance.SetNowPuzzleLevel(missionNumber);
 					UpdateGPGsScore(ManagerGame.instance.GetLastScore(missionNumber));
 				}
 				PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboardId);
-				// Success here also refreshes the cached login flag used by UpdateGPGsScore.
-				ManagerGame.instance._IsGPGsLoginSuccess = true;
 			}
 		});
 	}
@@ -88,6 +88,7 @@ public class ManagerGpgsScript : MonoBehaviour
 
 		Social.localUser.Authenticate((bool success) => {
 			if (success) {
+				ManagerGame.instance._IsGPGsLoginSuccess = true;
 				string leaderboardId = ManagerGame.instance.GetNowLeaderboardId();
 
 				if(ManagerGame.instance.GetIsGPGsScoreUpload(ManagerGame.instance.GetNowPuzzleLevel()) == 0) {
@@ -95,7 +96,6 @@ public class ManagerGpgsScript : MonoBehaviour
 					UpdateGPGsScore(ManagerGame.instance.GetLastScore(ManagerGame.instance.GetNowPuzzleLevel()));
 				}
 				PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboardId);
-				ManagerGame.instance._IsGPGsLoginSuccess = true;
 			}
 		});
 	}

@@ -351,6 +351,29 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
+	public void LeaderboardReportsAnUnsentScoreBeforeShowingOnceSignedIn()
+	{
+		Environment.SetEnvironmentVariable("GPGS_SIGN_IN", "decline");
+		Program.Start();
+		Game.SetLastScore(2, 650000);
+		Run("press Card2 OnBtnRank");
+		Assert.DoesNotContain("leaderboard LEADERBOARD_ID_02", Log);
+		Assert.Equal(0, Game.GetIsGPGsScoreUpload(2));
+
+		Environment.SetEnvironmentVariable("GPGS_SIGN_IN", null);
+		Run("press Card2 OnBtnRank");
+		Assert.InRange(Log.IndexOf("score 650,000 to LEADERBOARD_ID_02 reported"), 0, Log.IndexOf("leaderboard LEADERBOARD_ID_02: 650,000"));
+		Assert.Equal(1, Game.GetIsGPGsScoreUpload(2));
+
+		StartRound("Easy", 1);
+		ClearRound();
+		string score = Text("TxtTime");
+		Run("press Play OnBtnGPGsRankClick");
+		Assert.InRange(Log.IndexOf("score " + score + " to LEADERBOARD_ID_01 reported"), 0, Log.IndexOf("leaderboard LEADERBOARD_ID_01: " + score));
+		Assert.Equal(1, Game.GetIsGPGsScoreUpload(1));
+	}
+
+	[Fact]
 	public void AdsShowABannerAndReloadTheInterstitialAfterItCloses()
 	{
 		Assert.Contains("[ads] banner ca-app-pub-0000000000000000/0000000000 shown at Top", Log);
