@@ -177,7 +177,6 @@ namespace UnityEngine
 			set => localPosition = _Parent is null ? value : value - _Parent.position;
 		}
 
-		public Transform parent => _Parent;
 		public int childCount => _Children.Count;
 		public Transform GetChild(int index) => _Children[index];
 
