@@ -65,26 +65,21 @@ public class GameTests : IDisposable
 		Run("press Card" + ((mission - 1) % 4 + 1) + " OnBtnPlay");
 	}
 
-	// The pieces shown in the tray, hard or easy, with the number of the slot each belongs on.
-	private static List<(Transform Piece, int Number)> Tray()
+	// The pieces shown under SLICEs, hard or easy: each with the number of the slot it belongs on, and whether it
+	// is fixed there (a hint or a placed piece).
+	private static List<(Transform Piece, int Number, bool Fixed)> Pieces()
 	{
-		var tray = new List<(Transform, int)>();
 		Transform slices = Find("SLICEs").transform;
-		for (int i = 0; i < slices.childCount; i++) {
-			GameObject piece = slices.GetChild(i).gameObject;
-			if (piece.activeSelf && piece.GetComponent<Slice>() is Slice slice && !slice._IsMoveComplete) {
-				tray.Add((piece.transform, slice._SliceNum));
-			}
-			if (piece.activeSelf && piece.GetComponent<SliceEasy>() is SliceEasy easy && !easy._IsMoveComplete) {
-				tray.Add((piece.transform, easy._SliceNum));
-			}
-		}
-		return tray;
+		return Enumerable.Range(0, slices.childCount).Select(slices.GetChild).Where(piece => piece.gameObject.activeSelf)
+			.Select(piece => piece.GetComponent<Slice>() is Slice slice
+				? (piece, slice._SliceNum, slice._IsMoveComplete)
+				: (piece, piece.GetComponent<SliceEasy>()._SliceNum, piece.GetComponent<SliceEasy>()._IsMoveComplete))
+			.ToList();
 	}
 
-	private static int Hints => Enumerable.Range(0, Find("SLICEs").transform.childCount)
-		.Select(i => Find("SLICEs").transform.GetChild(i).gameObject)
-		.Count(go => go.activeSelf && (go.GetComponent<Slice>()?._IsMoveComplete ?? go.GetComponent<SliceEasy>()._IsMoveComplete));
+	private static List<(Transform Piece, int Number)> Tray() => Pieces().Where(p => !p.Fixed).Select(p => (p.Piece, p.Number)).ToList();
+
+	private static int Hints => Pieces().Count(p => p.Fixed);
 
 	private static Vector3 SlotPosition(int number)
 	{
