@@ -35,6 +35,12 @@ public class AdmobScript : MonoBehaviour
 	{
 		string adUnitId = "ca-app-pub-0000000000000000/1111111111";	//실제 광고 id
 
+		// Destroys the previous interstitial, so its native ad is released before a new one is made.
+		if (this.interstitial != null)
+		{
+			this.interstitial.Destroy();
+		}
+
 		// Initialize an InterstitialAd.
 		this.interstitial = new InterstitialAd(adUnitId);
 
@@ -109,7 +115,7 @@ public class AdmobScript : MonoBehaviour
 
 	/// <summary>
 	/// Loads a fresh interstitial after each close, so the next onBtnAdShow has one ready; each
-	/// call builds a new InterstitialAd with its own handlers.
+	/// call destroys the closed InterstitialAd and builds a new one with its own handlers.
 	/// </summary>
 	public void HandleInterstitialClosed(object sender, EventArgs args)
 	{

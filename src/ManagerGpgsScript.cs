@@ -66,8 +66,9 @@ public class ManagerGpgsScript : MonoBehaviour
 				// Success here also refreshes the cached login flag used by UpdateGPGsScore.
 				ManagerGame.instance._IsGPGsLoginSuccess = true;
 				string leaderboardId = ManagerGame.instance.GetLeaderboardId(missionNumber);
-				// A pending upload is sent before showing the leaderboard, to this mission's board.
-				if(ManagerGame.instance.GetIsGPGsScoreUpload(missionNumber) == 0) {
+				// A pending upload of a saved score is sent before showing the leaderboard, to this
+				// mission's board; a mission not yet cleared posts nothing.
+				if(ManagerGame.instance.GetIsGPGsScoreUpload(missionNumber) == 0 && ManagerGame.instance.GetLastScore(missionNumber) > 0) {
 					// 점수가 구글플레이에 등록되어 있지 않다면 등록
 					ManagerGame.instance.SetNowPuzzleLevel(missionNumber);
 					UpdateGPGsScore(ManagerGame.instance.GetLastScore(missionNumber));
@@ -91,7 +92,7 @@ public class ManagerGpgsScript : MonoBehaviour
 				ManagerGame.instance._IsGPGsLoginSuccess = true;
 				string leaderboardId = ManagerGame.instance.GetNowLeaderboardId();
 
-				if(ManagerGame.instance.GetIsGPGsScoreUpload(ManagerGame.instance.GetNowPuzzleLevel()) == 0) {
+				if(ManagerGame.instance.GetIsGPGsScoreUpload(ManagerGame.instance.GetNowPuzzleLevel()) == 0 && ManagerGame.instance.GetLastScore(ManagerGame.instance.GetNowPuzzleLevel()) > 0) {
 					// 점수가 구글플레이에 등록되어 있지 않다면 등록
 					UpdateGPGsScore(ManagerGame.instance.GetLastScore(ManagerGame.instance.GetNowPuzzleLevel()));
 				}

@@ -308,6 +308,10 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 			ManagerGame.instance.SetHighScore(_MissionNumber, _Score);
 		}
 
+		// The new score is reported now, or marked pending for the next leaderboard view while
+		// signed out.
+		this.GetComponent<ManagerGpgsScript>().UpdateGPGsScore(_Score);
+
 		_PopupResult.SetActive(true);
 
 

@@ -92,5 +92,11 @@ namespace GoogleMobileAds.Api
 			Debug.Log("[ads] interstitial " + _AdUnitId + " closed");
 			OnAdClosed?.Invoke(this, EventArgs.Empty);
 		}
+
+		public void Destroy()
+		{
+			_IsLoaded = false;
+			Debug.Log("[ads] interstitial " + _AdUnitId + " destroyed");
+		}
 	}
 }

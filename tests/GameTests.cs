@@ -359,13 +359,17 @@ public class GameTests : IDisposable
 		Run("press Card2 OnBtnRank");
 		Assert.InRange(Log.IndexOf("score 650,000 to LEADERBOARD_ID_02 reported"), 0, Log.IndexOf("leaderboard LEADERBOARD_ID_02: 650,000"));
 		Assert.Equal(1, Game.GetIsGPGsScoreUpload(2));
+		Run("press Card3 OnBtnRank");
+		Assert.Contains("leaderboard LEADERBOARD_ID_03: no scores", Log);
+		Assert.Equal(0, Game.GetIsGPGsScoreUpload(3));
 
-		StartRound("Easy", 1);
+		// A better score after the first upload is reported too.
+		StartRound("Hard", 2);
 		ClearRound();
 		string score = Text("TxtTime");
 		Run("press Play OnBtnGPGsRankClick");
-		Assert.InRange(Log.IndexOf("score " + score + " to LEADERBOARD_ID_01 reported"), 0, Log.IndexOf("leaderboard LEADERBOARD_ID_01: " + score));
-		Assert.Equal(1, Game.GetIsGPGsScoreUpload(1));
+		Assert.InRange(Log.IndexOf("score " + score + " to LEADERBOARD_ID_02 reported"), 0, Log.IndexOf("leaderboard LEADERBOARD_ID_02: " + score));
+		Assert.Equal(1, Game.GetIsGPGsScoreUpload(2));
 	}
 
 	[Fact]
