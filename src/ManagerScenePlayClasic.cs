@@ -98,7 +98,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 	private Coroutine _LoopPlayTime;
 	private int _PlayTime = 0;
 
-	private int _PlayMode = 1; // 0 : Normal, 1 : Easy
+	private int _PlayMode = 1; // 1 : Easy, 2 : Normal
 
 	private GameStatus _GS = GameStatus.GAME_INIT;
 
@@ -483,20 +483,20 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 				
 				for(int index = 0; index < 4; index++)
 				{
-					int temp = 0;
+					int cellNumber = 0;
 
 					// Sprites 0..3 take the block's top-left, top-right, bottom-left and
 					// bottom-right cells. The block at i=2, j=4 uses cells 20, 21, 28, 29.
 					if (index == 0)
-						temp = (j + (i * _MAX_SLOT_COL_CNT));
+						cellNumber = (j + (i * _MAX_SLOT_COL_CNT));
 					else if (index == 1)
-						temp = (j + (i * _MAX_SLOT_COL_CNT)) + 1;
+						cellNumber = (j + (i * _MAX_SLOT_COL_CNT)) + 1;
 					else if (index == 2)
-						temp = (j + ((i+1)*_MAX_SLOT_COL_CNT));
+						cellNumber = (j + ((i+1)*_MAX_SLOT_COL_CNT));
 					else if (index == 3)
-						temp = (j + ((i+1)*_MAX_SLOT_COL_CNT))+1;
+						cellNumber = (j + ((i+1)*_MAX_SLOT_COL_CNT))+1;
 
-					string strSpriteName = string.Format("mission_{0:00}_slice", _MissionNumber) + string.Format("_{0:00}", (temp+1));
+					string strSpriteName = string.Format("mission_{0:00}_slice", _MissionNumber) + string.Format("_{0:00}", (cellNumber+1));
 					int spriteId = script._ArrSpriteBG[index].GetSpriteIdByName(strSpriteName);
 					script._ArrSpriteBG[index].SetSprite(spriteId);
 				}
@@ -541,7 +541,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 			// The page only decides how many pieces show. Which pieces fill the slots is drawn at
 			// random from the whole list on every call, so the tray reshuffles after each page
 			// turn or clear.
-			int missionNumber = (_SliceBoxPageNum - 1) * 10;
+			int sliceIndex = (_SliceBoxPageNum - 1) * 10;
 
 			float posX=0.0f, posY=0.0f;
 
@@ -559,12 +559,12 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 			{
 				for (int j = 0; j < _MAX_SLICE_BOX_COL_CNT; j++)
 				{
-					if (missionNumber >= _LstSlice.Count)
+					if (sliceIndex >= _LstSlice.Count)
 						break;
 
-					int rndTemp = Random.Range(0, lstRndNumber.Count);
-					int rndNumber = lstRndNumber[rndTemp];
-					lstRndNumber.RemoveAt(rndTemp);
+					int rndIndex = Random.Range(0, lstRndNumber.Count);
+					int rndNumber = lstRndNumber[rndIndex];
+					lstRndNumber.RemoveAt(rndIndex);
 
 					posX = _POS_START_SLICE_BOX_X + (j * _SLICE_BOX_WIDTH);
 					posY = _POS_START_SLICE_BOX_Y - (i * _SLICE_BOX_HEIGHT);
@@ -575,7 +575,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 					pos.y = posY;
 					_LstSlice[rndNumber].gameObject.transform.position = pos;
 
-					missionNumber++;
+					sliceIndex++;
 				}
 			}
 		}
@@ -600,7 +600,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 		if (_SliceBoxPageNum > maxPageCnt)
 			_SliceBoxPageNum--;
 
-		int missionNumber = (_SliceBoxPageNum - 1) * 3;
+		int sliceIndex = (_SliceBoxPageNum - 1) * 3;
 
 		float posX=0.0f, posY=0.0f;
 
@@ -615,12 +615,12 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 
 		for (int i = 0; i < 3; i++)
 		{
-			if (missionNumber >= _LstSliceEasy.Count)
+			if (sliceIndex >= _LstSliceEasy.Count)
 				break;
 
-			int rndTemp = Random.Range(0, lstRndNumber.Count);
-			int rndNumber = lstRndNumber[rndTemp];
-			lstRndNumber.RemoveAt(rndTemp);
+			int rndIndex = Random.Range(0, lstRndNumber.Count);
+			int rndNumber = lstRndNumber[rndIndex];
+			lstRndNumber.RemoveAt(rndIndex);
 
 			posX = _POS_START_SLICE_BOX_X + (i * _SLICE_BOX_WIDTH * 2);
 			posY = _POS_START_SLICE_BOX_Y;
@@ -631,7 +631,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 			pos.y = posY;
 			_LstSliceEasy[rndNumber].gameObject.transform.position = pos;
 
-			missionNumber++;					
+			sliceIndex++;					
 		}
 	}
 
@@ -653,10 +653,10 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 				slice.gameObject.SetActive(true);
 				slice.HideCover(0.1f);
 
-				Vector3 slot = _LstSlot[slice._SliceNum].gameObject.transform.position;
+				Vector3 slotPos = _LstSlot[slice._SliceNum].gameObject.transform.position;
 				Vector3 sliceCurPos = slice.gameObject.transform.position;
-				sliceCurPos.x = slot.x;
-				sliceCurPos.y = slot.y;
+				sliceCurPos.x = slotPos.x;
+				sliceCurPos.y = slotPos.y;
 
 				slice.gameObject.transform.position = sliceCurPos;
 
@@ -677,10 +677,10 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 				slice.gameObject.SetActive(true);
 				slice.HideCover(0.1f);
 
-				Vector3 slot = _LstSlot[slice._SliceNum].gameObject.transform.position;
+				Vector3 slotPos = _LstSlot[slice._SliceNum].gameObject.transform.position;
 				Vector3 sliceCurPos = slice.gameObject.transform.position;
-				sliceCurPos.x = slot.x;
-				sliceCurPos.y = slot.y;
+				sliceCurPos.x = slotPos.x;
+				sliceCurPos.y = slotPos.y;
 
 				slice.gameObject.transform.position = sliceCurPos;
 

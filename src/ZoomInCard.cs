@@ -66,10 +66,10 @@ public class ZoomInCard : MonoBehaviour
 				// Names run from slice_01 to slice_80 in grid order, e.g. mission 3 gives
 				// mission_03_slice_01.
 				string sliceName = string.Format("mission_{0:00}_slice", missionNumber) + string.Format("_{0:00}", count + 1);
-				tk2dSprite tempSprie  = objSlice.GetComponent<tk2dSprite>();
-				int spriteId = tempSprie.GetSpriteIdByName(sliceName);
+				tk2dSprite sliceSprite = objSlice.GetComponent<tk2dSprite>();
+				int spriteId = sliceSprite.GetSpriteIdByName(sliceName);
 
-				tempSprie.SetSprite(spriteId);
+				sliceSprite.SetSprite(spriteId);
 
 				count++;
 
