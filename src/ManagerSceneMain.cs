@@ -58,7 +58,7 @@ public class ManagerSceneMain : MonoBehaviour
 		if(Application.platform == RuntimePlatform.Android) {
 			if(Input.GetKeyDown(KeyCode.Escape)) {
 				if(_IsZoomInOpen) {
-					_ScpZoomInCard.GetComponent<ZoomInCard>().OnBtnClose();
+					_ScpZoomInCard.OnBtnClose();
 				} else {
 					_PopupExit.SetActive(true);
 				}

@@ -276,7 +276,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 		}
 
 		// z -2 puts the effect in front of the pieces at z -1.
-		GameObject effClear = Instantiate(_PF_EFF_CLEAR, new Vector3(0.0f, 0.0f, -2.0f), Quaternion.identity) as GameObject;		
+		GameObject effClear = Instantiate(_PF_EFF_CLEAR, new Vector3(0.0f, 0.0f, -2.0f), Quaternion.identity);		
 		effClear.GetComponentInChildren<ParticleRenderer>().sortingLayerName = "Foreground";
 		Vector3 pos = effClear.transform.position;
 		pos.z = -2.0f;
@@ -351,11 +351,11 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 				GameObject slotClone = null;
 				if (_PlayMode == 1) // Easy
 				{
-					slotClone = Instantiate(_PF_SLOT_EASY) as GameObject;
+					slotClone = Instantiate(_PF_SLOT_EASY);
 				}
 				else // Normal
 				{
-					slotClone = Instantiate(_PF_SLOT) as GameObject;
+					slotClone = Instantiate(_PF_SLOT);
 				}
 				slotClone.transform.SetParent(_GroupSlot.transform);
 
@@ -396,7 +396,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 			{
 				for(int j = 0 ; j < _MAX_SLOT_COL_CNT; j++)
 				{	
-					GameObject sliceClone = Instantiate(_PF_SLICE) as GameObject;
+					GameObject sliceClone = Instantiate(_PF_SLICE);
 					
 					sliceClone.transform.SetParent(_GroupSlice.transform);
 
@@ -468,7 +468,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 		{
 			for(int j = 0 ; j < _MAX_SLOT_COL_CNT; j+=2)
 			{	
-				GameObject sliceClone = Instantiate(_PF_SLICE_EASY) as GameObject;					
+				GameObject sliceClone = Instantiate(_PF_SLICE_EASY);					
 				sliceClone.transform.SetParent(_GroupSlice.transform);
 
 				SliceEasy script = sliceClone.GetComponent<SliceEasy>();
@@ -920,7 +920,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 
 		GamePause();
 		HideSliceBox();
-		_PopupPause.gameObject.SetActive(true);
+		_PopupPause.SetActive(true);
 	}
 
 	public void OnBtnHome()
@@ -934,7 +934,7 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 	{
 		GameResume();
 		ShowSliceBox();
-		_PopupPause.gameObject.SetActive(false);
+		_PopupPause.SetActive(false);
 	}
 
 	public void OnBtnReplay()

@@ -94,7 +94,7 @@ public class Slice : MonoBehaviour {
 		_SpriteBG.SortingOrder -= 100;
 		_SpriteCover.SortingOrder -= 100;
 
-		if(ManagerScenePlayClasic.instance.CheckSlot(gameObject.GetComponent<Slice>()) == false)
+		if(ManagerScenePlayClasic.instance.CheckSlot(this) == false)
 		{	
 			// A refused drop returns the piece to where the drag began.
 			this.transform.position = _StartPos;

@@ -67,7 +67,7 @@ public class SliceEasy : MonoBehaviour {
 			_ArrSpriteCover[i].SortingOrder -= 100;
 		}
 
-		if(ManagerScenePlayClasic.instance.CheckSlotEasy(gameObject.GetComponent<SliceEasy>()) == false)
+		if(ManagerScenePlayClasic.instance.CheckSlotEasy(this) == false)
 		{	
 			this.transform.position = _StartPos;
 		}

@@ -81,7 +81,7 @@ public class ZoomInCard : MonoBehaviour
 	public void OnBtnClose() {
 		// Destroys every slice created by InitPopup so the next open starts from an empty grid.
 		for(int i = 0; i < _LstSlice.Count; i++) {
-			Destroy(_LstSlice[i].gameObject);
+			Destroy(_LstSlice[i]);
 		}
 
 		_LstSlice.Clear();
