@@ -94,8 +94,7 @@ public class ManagerGame : MonoBehaviour
 
 	public int GetConfigBGM() {
 		// Missing setting defaults to on.
-		int value = PlayerPrefs.GetInt(TAG_CONFIG_BGM, 1);	// 기본값(default) : 1 
-		return value;
+		return PlayerPrefs.GetInt(TAG_CONFIG_BGM, 1);	// 기본값(default) : 1 
 	}
 
 	/**
@@ -106,8 +105,7 @@ public class ManagerGame : MonoBehaviour
 	}
 
 	public int GetConfigSound() {
-		int value = PlayerPrefs.GetInt(TAG_CONFIG_SOUND, 1);
-		return value;
+		return PlayerPrefs.GetInt(TAG_CONFIG_SOUND, 1);
 	}
 
 	// -----------------------

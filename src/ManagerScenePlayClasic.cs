@@ -341,7 +341,6 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 			incCnt = 1;
 		}
 
-		float posX = 0.0f, posY = 0.0f;
 		int slotNumber = 0;
 
 		for (int i = 0; i < _MAX_SLOT_ROW_CNT/incCnt; i++)
@@ -360,10 +359,8 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 				slotClone.transform.SetParent(_GroupSlot.transform);
 
 				Vector3 pos = slotClone.transform.position;
-				posX = _POS_START_SLOT_X + (j * _SLOT_SIZE_W_H * incCnt);
-				posY = _POS_START_SLOT_Y - (i * _SLOT_SIZE_W_H * incCnt);
-				pos.x = posX;
-				pos.y = posY;
+				pos.x = _POS_START_SLOT_X + (j * _SLOT_SIZE_W_H * incCnt);
+				pos.y = _POS_START_SLOT_Y - (i * _SLOT_SIZE_W_H * incCnt);
 				slotClone.transform.position = pos;
 
 				Slot script = slotClone.GetComponent<Slot>();
@@ -543,8 +540,6 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 			// turn or clear.
 			int sliceIndex = (_SliceBoxPageNum - 1) * 10;
 
-			float posX=0.0f, posY=0.0f;
-
 			List<int> lstRndNumber = new List<int>();
 
 
@@ -566,13 +561,10 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 					int rndNumber = lstRndNumber[rndIndex];
 					lstRndNumber.RemoveAt(rndIndex);
 
-					posX = _POS_START_SLICE_BOX_X + (j * _SLICE_BOX_WIDTH);
-					posY = _POS_START_SLICE_BOX_Y - (i * _SLICE_BOX_HEIGHT);
-
 					_LstSlice[rndNumber].gameObject.SetActive(true);
 					Vector3 pos = _LstSlice[rndNumber].gameObject.transform.position;
-					pos.x = posX;
-					pos.y = posY;
+					pos.x = _POS_START_SLICE_BOX_X + (j * _SLICE_BOX_WIDTH);
+					pos.y = _POS_START_SLICE_BOX_Y - (i * _SLICE_BOX_HEIGHT);
 					_LstSlice[rndNumber].gameObject.transform.position = pos;
 
 					sliceIndex++;
@@ -602,8 +594,6 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 
 		int sliceIndex = (_SliceBoxPageNum - 1) * 3;
 
-		float posX=0.0f, posY=0.0f;
-
 		List<int> lstRndNumber = new List<int>();
 
 
@@ -622,13 +612,10 @@ public class ManagerScenePlayClasic : MonoBehaviour {
 			int rndNumber = lstRndNumber[rndIndex];
 			lstRndNumber.RemoveAt(rndIndex);
 
-			posX = _POS_START_SLICE_BOX_X + (i * _SLICE_BOX_WIDTH * 2);
-			posY = _POS_START_SLICE_BOX_Y;
-
 			_LstSliceEasy[rndNumber].gameObject.SetActive(true);
 			Vector3 pos = _LstSliceEasy[rndNumber].gameObject.transform.position;
-			pos.x = posX;
-			pos.y = posY;
+			pos.x = _POS_START_SLICE_BOX_X + (i * _SLICE_BOX_WIDTH * 2);
+			pos.y = _POS_START_SLICE_BOX_Y;
 			_LstSliceEasy[rndNumber].gameObject.transform.position = pos;
 
 			sliceIndex++;					

@@ -42,9 +42,6 @@ public class ZoomInCard : MonoBehaviour
 		// Sets the collection on the prefab itself, so every slice cloned below inherits it.
 		_PF_ZOOM_IN_SLICE.GetComponent<tk2dSprite>().Collection = _AtlasCollections[nAtlasIdx];
 
-		float posX = 0;
-		float posY = 0;
-
 		int count = 0;
 		// Builds an 8 by 10 grid of 80 slices, left to right then top to bottom, 0.8 units apart
 		// from (-2.8, 3.5).
@@ -54,11 +51,8 @@ public class ZoomInCard : MonoBehaviour
 				objSlice.transform.SetParent(_POPUP_ZoomIn.transform);
 				Vector3 pos = objSlice.transform.position;
 
-				posX = _POS_START_SLOT_X + j * _SLOT_SIZE_W_H;
-				posY = _POS_START_SLOT_Y - i * _SLOT_SIZE_W_H;
-
-				pos.x = posX;
-				pos.y = posY;
+				pos.x = _POS_START_SLOT_X + j * _SLOT_SIZE_W_H;
+				pos.y = _POS_START_SLOT_Y - i * _SLOT_SIZE_W_H;
 				// z of -1 places slices in front of the popup background.
 				pos.z = -1;
 				objSlice.transform.position = pos;
